@@ -8,7 +8,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB.Structure;
 using System.IO;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Events;
 using System.Collections;
 
 using System.IO;
@@ -1627,7 +1626,7 @@ namespace CDSRevitDLL
             return EstraiAngoloDaParametro;
         }
         /// <summary>
-        /// Returns 1 for names longer than 4 characters that start with "RALRANOR_" in any letter case.
+        /// Returns 1 for names longer than 9 characters that start with "RALRANOR_" in any letter case.
         /// "ralranor_Classe" qualifies, while "RALRANOR_" on its own does not.
         /// </summary>
         private int Is_parametroExtCDS(Autodesk.Revit.DB.Parameter aParam)
@@ -1635,9 +1634,9 @@ namespace CDSRevitDLL
             int retvalue=0;
             string Pname = "";
             Pname = aParam.Definition.Name;
-            if (Pname.Length > 4)
+            if (Pname.Length > 9)
             {
-                if (Pname.Substring(0, 4).ToUpper().Trim() == "RALRANOR_")
+                if (Pname.Substring(0, 9).ToUpper().Trim() == "RALRANOR_")
                 {
                     retvalue = 1;
                 }

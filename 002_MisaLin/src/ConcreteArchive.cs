@@ -196,7 +196,8 @@ namespace MisaLin
                     else if (name_param[0] == "Circ")
                     {
                         bad.Write(Convert.ToSingle(ConcreteProfile.ProfileType.C));
-                        bad.Write(Convert.ToSingle(paramaters[0]) / (float)10);
+                        // The key holds the diameter in mm; the file holds the radius in cm, as Load reads it.
+                        bad.Write(Convert.ToSingle(paramaters[0]) / (float)20);
                         byte[] zeros = new byte[88];
                         bad.Write(zeros);
                     }

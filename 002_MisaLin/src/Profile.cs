@@ -1,13 +1,9 @@
 using System.Windows.Forms;
 
 using Tekla.Structures.Analysis;
-using Tekla.Structures.Datatype;
-using Tekla.Structures.Filtering;
-using Tekla.Structures.Filtering.Categories;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using Tekla.Structures.Model.UI;
-using Tekla.Structures.Solid;
 
 namespace MisaLin
 {

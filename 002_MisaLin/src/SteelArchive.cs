@@ -213,7 +213,7 @@ namespace MisaLin
             datst.Close();
 
             result.live_ = true;
-            result.shape_ = (int)fl_formah;
+            result.shape_ = fl_formah;
             result.width_max_ = w2;
             result.base_ = b;
             result.height_ = h;

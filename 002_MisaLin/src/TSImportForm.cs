@@ -114,7 +114,9 @@ namespace MisaLin
                 progressObjects.Value = 0;
             }));
 
-            labelObjsCount.Invoke((Action)(() =>
+            // The label's updates go through the form: under Mono an Invoke on the label never
+            // returns once the label has been hidden, which hung a second import.
+            this.Invoke((Action)(() =>
             {
                 labelObjsCount.Text = "0/0";
                 labelObjsCount.Visible = false;
@@ -125,7 +127,7 @@ namespace MisaLin
         {
             if (reader_.ThreadStopped()) return;
 
-            labelObjsCount.Invoke((Action)(() =>
+            this.Invoke((Action)(() =>
             {
                 labelObjsCount.Text = "";
                 labelObjsCount.Visible = visible;
@@ -147,7 +149,7 @@ namespace MisaLin
         {
             if (reader_.ThreadStopped()) return;
 
-            labelObjsCount.Invoke((Action)(() =>
+            this.Invoke((Action)(() =>
             {
                 // The count is shown 1-based: label_text "Beam ", num_of_obj 4 and total 20 give
                 // "Beam 5/20".
@@ -537,9 +539,9 @@ namespace MisaLin
         {
             // GetPathRoot keeps the trailing backslash, as in "C:\", so the relative paths are
             // appended directly.
-            string xRootDevice = System.IO.Path.GetPathRoot(Environment.SystemDirectory);
-            string strLibVer = xRootDevice + "ralranor\\RalranorLibVer.ini";
-            string strFileIni = xRootDevice + "ralranor\\RalranorInstallazione.ini";
+            string xRootDevice = System.IO.Path.GetPathRoot(Environment.GetEnvironmentVariable("SystemRoot"));
+            string strLibVer = xRootDevice + "ralranor/RalranorLibVer.ini";
+            string strFileIni = xRootDevice + "ralranor/RalranorInstallazione.ini";
             // Both settings files are required. Without either one, the process exits with code -1
             // before the form is shown.
             if (!System.IO.File.Exists(strLibVer) || !System.IO.File.Exists(strFileIni))

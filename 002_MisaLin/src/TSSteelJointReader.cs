@@ -233,7 +233,7 @@ namespace MisaLin
             if (!ThreadStopped())
             {
                 String path = OutPutDataPath();
-                path += @"NODIFEM" + @"\";
+                path += @"NODIFEM" + @"/";
 
                 // The output folder is not created here. If it is missing, nothing is written and
                 // the progress bar is not reset.
