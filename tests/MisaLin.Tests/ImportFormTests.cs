@@ -2,90 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
 namespace MisaLin.Tests
 {
     /// <summary>
-    /// The window as Program starts it, from a copy of stubs/data as working folder: its Load reads
-    /// the settings, Import runs the chosen reader against the model file named by TS_MODEL_FILE.
+    /// The window's Load reads the settings; Import runs the chosen reader against the model file.
     /// </summary>
-    public class ImportFormTests : IDisposable
+    public class ImportFormTests : ImportWindow
     {
-        const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-        readonly string dir_ = Path.Combine(Path.GetTempPath(), "misalin-form-" + Guid.NewGuid().ToString("N"));
-        readonly string cwd_ = Environment.CurrentDirectory;
-
-        public ImportFormTests()
-        {
-            string data = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(data, "stubs", "data")))
-                data = Path.GetDirectoryName(data);
-            data = Path.Combine(data, "stubs", "data");
-            foreach (string f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-            {
-                string to = dir_ + f.Substring(data.Length);
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(f, to);
-            }
-            Environment.CurrentDirectory = dir_;
-            Environment.SetEnvironmentVariable("TS_MODEL_FILE", Path.Combine(dir_, "joint.model"));
-        }
-
-        public void Dispose()
-        {
-            Environment.CurrentDirectory = cwd_;
-            Environment.SetEnvironmentVariable("TS_MODEL_FILE", null);
-            Directory.Delete(dir_, true);
-        }
-
-        static object Get(object o, string name)
-        {
-            return o.GetType().GetField(name, Any).GetValue(o);
-        }
-
-        static void Call(object o, string name)
-        {
-            o.GetType().GetMethod(name, Any).Invoke(o, new object[] { null, EventArgs.Empty });
-        }
-
-        /// <summary>
-        /// Clicks Import, answering each message box with Yes. Returns the boxes as "caption: text",
-        /// then the list box lines.
-        /// </summary>
-        static List<string> Import(TSImportForm form)
-        {
-            var seen = new List<string>();
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
-                    if (f.GetType().Name == "MessageBoxForm")
-                    {
-                        seen.Add(f.Text + ": " + Get(f, "msgbox_text"));
-                        f.DialogResult = DialogResult.Yes;
-                    }
-            };
-            timer.Start();
-            Call(form, "buttonImp_Click");
-            timer.Stop();
-            seen.AddRange(((ListBox)Get(form, "listBoxMessages")).Items.Cast<string>());
-            return seen;
-        }
-
-        static TSImportForm Open(string choice)
-        {
-            var form = new TSImportForm(choice);
-            form.Show();
-            Application.DoEvents();
-            return form;
-        }
+        public ImportFormTests() : base("joint.model") { }
 
         string Nodifem(string file)
         {
-            return Path.Combine(dir_, "cds", "dati", "NODIFEM", file);
+            return Data(Path.Combine("NODIFEM", file));
         }
 
         [Fact] // the settings reader behind Load
@@ -127,7 +58,7 @@ namespace MisaLin.Tests
         {
             List<string> seen;
             using (var form = Open("Joint"))
-                seen = Import(form);
+                seen = Run(form);
 
             Assert.Equal("Starting the Import Process...: Do you want to import the selected Steel Joint  of the model BasePlateJoint from TS 2019.0?", seen[0]);
             Assert.Contains("Report: Number of bolt arrays read: 2\nNumber of studs read: 2\nNumber of welds read: 1\n", seen);
@@ -146,7 +77,7 @@ namespace MisaLin.Tests
             {
                 // The joint's last element gives a warning: Stop is clicked while the reader shows it.
                 ((ListBox)Get(form, "listBoxMessages")).SelectedIndexChanged += (s, e) => Call(form, "buttonStopImport_Click");
-                seen = Import(form);
+                seen = Run(form);
                 Assert.True(((Button)Get(form, "buttonImp")).Enabled);
                 Assert.False(((Button)Get(form, "buttonStopImport")).Enabled);
             }
@@ -170,7 +101,7 @@ namespace MisaLin.Tests
                 File.Delete(file);
 
             using (var form = Open(choice))
-                Assert.Contains(Import(form), s => s.EndsWith(message));
+                Assert.Contains(Run(form), s => s.EndsWith(message));
         }
     }
 }
