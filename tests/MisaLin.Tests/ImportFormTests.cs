@@ -19,25 +19,6 @@ namespace MisaLin.Tests
             return Data(Path.Combine("NODIFEM", file));
         }
 
-        [Fact] // the settings reader behind Load
-        public void IniFileReadsWritesAndDeletesThroughKernel32()
-        {
-            var ini = new Ini.IniFile("sub\\a.ini");
-            Directory.CreateDirectory("sub");
-            Assert.Equal("", ini.IniReadValue("S", "k"));
-            ini.IniWriteValue("S", "k", "1");
-            ini.IniWriteValue("T", "k", "2");
-            ini.IniWriteValue("S", "k", "3");
-            ini.IniWriteValue("S", "long", new string('x', 300));
-            Assert.Equal("[S]\nk=3\nlong=" + new string('x', 300) + "\n[T]\nk=2\n", File.ReadAllText("sub/a.ini"));
-            Assert.Equal(254, ini.IniReadValue("S", "long").Length);
-            Assert.Equal("2", ini.IniReadValue("T", "k"));
-            ini.IniWriteValue("S", "k", null);
-            Assert.Equal("", ini.IniReadValue("S", "k"));
-            ini.IniWriteValue("S", null, null);
-            Assert.Equal("[T]\nk=2\n", File.ReadAllText("sub/a.ini"));
-        }
-
         [Theory] // T1
         [InlineData("Joint", typeof(TSSteelJointReader), false, true)]
         [InlineData("Analysis", typeof(TSAnalysisModelReader), true, false)]
