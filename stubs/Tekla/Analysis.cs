@@ -58,8 +58,8 @@ namespace Tekla.Structures.Analysis
                 members.Add(new AnalysisMember
                 {
                     Id = (int)r.Number("id"),
-                    StartPoint = ToPoint(r.Numbers("start")),
-                    EndPoint = ToPoint(r.Numbers("end")),
+                    StartPoint = PointOf(r, "start"),
+                    EndPoint = PointOf(r, "end"),
                     Profile = r.Get("profile"),
                     Material = r.Get("material"),
                     MaterialType = type,
@@ -73,7 +73,7 @@ namespace Tekla.Structures.Analysis
         {
             var links = new List<AnalysisRigidLink>();
             foreach (ModelRecord r in Records("AnalysisRigidLink"))
-                links.Add(new AnalysisRigidLink { Id = (int)r.Number("id"), StartPoint = ToPoint(r.Numbers("start")), EndPoint = ToPoint(r.Numbers("end")) });
+                links.Add(new AnalysisRigidLink { Id = (int)r.Number("id"), StartPoint = PointOf(r, "start"), EndPoint = PointOf(r, "end") });
             return links;
         }
 
@@ -86,9 +86,9 @@ namespace Tekla.Structures.Analysis
             return records;
         }
 
-        static Point ToPoint(double[] xyz)
+        static Point PointOf(ModelRecord r, string key)
         {
-            return new Point(xyz[0], xyz[1], xyz[2]);
+            return Tekla.Structures.Model.ModelObjects.Points(r, key)[0];
         }
     }
 }

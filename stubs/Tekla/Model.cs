@@ -8,11 +8,10 @@ namespace Tekla.Structures.Model
     public class ModelInfo
     {
         public string ModelName = "";
-        public string ModelPath = "";
     }
 
     /// <summary>
-    /// Connected when the model file exists. The "Model name=... path=..." record names the open
+    /// Connected when the model file exists. The "Model name=..." record names the open
     /// model; without it, or with an empty name, no model is open.
     /// </summary>
     public class Model
@@ -29,10 +28,7 @@ namespace Tekla.Structures.Model
             if (records != null)
                 foreach (ModelRecord r in records)
                     if (r.Kind == "Model")
-                    {
                         info.ModelName = r.Get("name");
-                        info.ModelPath = r.Get("path");
-                    }
             return info;
         }
     }
