@@ -50,7 +50,7 @@ namespace HostExample
                 new Parameter("b", Ft(0.3)), new Parameter("h", Ft(0.5)), new Parameter("RALRANOR_Classe", "C25/30"));
             sel.Add(Add(doc, new FamilyInstance { StructuralType = StructuralType.Beam, Location = new LocationCurve { Curve = new Curve(P(0, 0, 3), P(5, 0, 3)) },
                 AnalyticalModel = new AnalyticalModel() }, "Telaio strutturale", tra,
-                new Parameter("Livello di riferimento", l1.Id), new Parameter("Angolo", 0.0), new Parameter(BuiltInParameter.Y_OFFSET_VALUE, 1)).Id);
+                new Parameter("Livello di riferimento", l1.Id), new Parameter("Angolo", 0.0), new Parameter(BuiltInParameter.Y_JUSTIFICATION, 1)).Id);
 
             FamilySymbol pli = Add(doc, new FamilySymbol { Name = "Plinto 150x150", FamilyName = "Plinto" }, "Tipi", null,
                 new Parameter("Tipo plinto", 13), new Parameter("Lunghezza", Ft(1.5)), new Parameter("Larghezza", Ft(1.5)),

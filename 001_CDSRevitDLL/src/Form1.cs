@@ -95,15 +95,21 @@ namespace CDSRevitDLL
         }
         /// <summary>
         /// The whole export runs when the window loads, before any click. After this handler every
-        /// writer is closed, so nothing can write to them later.
+        /// writer is closed, even when reading fails, so nothing can write to them later.
         /// </summary>
         private void Form1_Load(object sender, EventArgs e)
         {
-            LeggiCDS();
-            Tw.Close();
-            FormatoInt.Close();
-            FormatoExt.Close();
-            RevitToCDJFile.Close();
+            try
+            {
+                LeggiCDS();
+            }
+            finally
+            {
+                Tw.Close();
+                FormatoInt.Close();
+                FormatoExt.Close();
+                RevitToCDJFile.Close();
+            }
 
         }
         /// <summary>
@@ -383,7 +389,7 @@ namespace CDSRevitDLL
                                         Math.Round(P1n.Y * Feet_met, 3).ToString() + ";" +
                                         Math.Round(P1n.Z * Feet_met, 3).ToString() + ";");
             /*** Scrittura Punti supporto *********************************/
-            IList<Autodesk.Revit.DB.Structure.AnalyticalModelSupport> supplist = Trave.GetAnalyticalModel().GetAnalyticalModelSupports();
+            IList<Autodesk.Revit.DB.Structure.AnalyticalModelSupport> supplist = Trave.GetAnalyticalModel()?.GetAnalyticalModelSupports();
             // The point supports are counted first, because the count has to be written before the
             // points. The write loop below uses the same PointSupport filter, so the count and the
             // written points agree.
@@ -575,7 +581,7 @@ namespace CDSRevitDLL
                                         Math.Round(Ploc.Point.Y * Feet_met, 3).ToString() + ";" +
                                         Math.Round(zinf, 3).ToString() + ";");
             /*** Scrittura Punti supporto *********************************/
-            IList<Autodesk.Revit.DB.Structure.AnalyticalModelSupport> supplist = Pilastro.GetAnalyticalModel().GetAnalyticalModelSupports();
+            IList<Autodesk.Revit.DB.Structure.AnalyticalModelSupport> supplist = Pilastro.GetAnalyticalModel()?.GetAnalyticalModelSupports();
             int npunti = 0;
             if (supplist != null) {
                 foreach (AnalyticalModelSupport asupp_p in supplist)
@@ -785,8 +791,7 @@ namespace CDSRevitDLL
         /// non-bearing walls, so at most one of the two writes a block for a given wall. The last
         /// loop returned by Leggi_AnaliticoSetto is written as the outer perimeter and every
         /// earlier loop as a hole. With 3 loops the outer is loopE[2], the holes are loopE[0] and
-        /// loopE[1], and the hole count is 2. At least one analytical curve is required, because
-        /// with nloop 0 the index i becomes -1.
+        /// loopE[1], and the hole count is 2. A wall with no analytical loops writes nothing.
         /// </summary>
         private void LeggiSettoGenerico(Autodesk.Revit.DB.Wall Muro)
         {
@@ -802,6 +807,7 @@ namespace CDSRevitDLL
             int nloop;
             Autodesk.Revit.DB.XYZ Pe;
             loopE = Leggi_AnaliticoSetto(Muro, out nloop);
+            if (nloop == 0) return;
             FormatoInt.WriteLine("*****************************");
             Scrivi_Header_ElementoInternedio(Muro, 1, 1);
             FormatoInt.WriteLine("4 'Tipo SETTO");
@@ -1470,7 +1476,7 @@ namespace CDSRevitDLL
             {
                 string key = parameter.Definition.Name;
                 dictionary.Add(key, parameter);
-                ff.WriteLine(Name);
+                ff.WriteLine(key);
             }
 
             List<string> names = new List<string>(dictionary.Keys);
@@ -1479,8 +1485,9 @@ namespace CDSRevitDLL
         }
        
         /// <summary>
-        /// Built-in offset parameters take priority over the type parameters "Asse Allineato" and
-        /// "Zcor". When neither is present the code stays 0, and LeggiTrave then applies no shift.
+        /// Built-in justification parameters take priority over the type parameters "Asse
+        /// Allineato" and "Zcor". When neither is present the code stays 0, and LeggiTrave then
+        /// applies no shift.
         /// </summary>
         private void Leggi_DatiGiustificazioneTrave(Autodesk.Revit.DB.FamilyInstance aTrave,out double offsetParalleloZ,out int GiustVert, out int GiustOriz)
         {
@@ -1488,9 +1495,9 @@ namespace CDSRevitDLL
             GiustOriz = 0;
             offsetParalleloZ = 0.0;
 
-            if (aTrave.get_Parameter(BuiltInParameter.Y_OFFSET_VALUE) != null)
+            if (aTrave.get_Parameter(BuiltInParameter.Y_JUSTIFICATION) != null)
             {
-                GiustVert = aTrave.get_Parameter(BuiltInParameter.Y_OFFSET_VALUE).AsInteger();
+                GiustVert = aTrave.get_Parameter(BuiltInParameter.Y_JUSTIFICATION).AsInteger();
             }
             else
             {
@@ -1499,9 +1506,9 @@ namespace CDSRevitDLL
                     GiustVert = aTrave.Symbol.LookupParameter("Asse Allineato").AsInteger();
                 }
             }
-            if (aTrave.get_Parameter(BuiltInParameter.Z_OFFSET_VALUE) != null )
+            if (aTrave.get_Parameter(BuiltInParameter.Z_JUSTIFICATION) != null )
             {
-                GiustOriz = aTrave.get_Parameter(BuiltInParameter.Z_OFFSET_VALUE).AsInteger() ;
+                GiustOriz = aTrave.get_Parameter(BuiltInParameter.Z_JUSTIFICATION).AsInteger() ;
             }
             else if (aTrave.Symbol.LookupParameter("Zcor") != null)
             {
@@ -1660,7 +1667,7 @@ namespace CDSRevitDLL
             }
             if (aParam.StorageType == StorageType.String)
             {
-                retvalue = aParam.AsString().ToString();
+                retvalue = aParam.AsString() ?? "";
             }
             return retvalue;
         }
@@ -2163,8 +2170,8 @@ namespace CDSRevitDLL
         /// Rebuilds the wall's analytical outline as closed vertex loops, in the same way as
         /// Leggi_AnaliticoPiastra. It also keeps track of which loop holds the highest Z seen, at a
         /// curve start or end. Before returning, that loop is moved into the last slot, because
-        /// LeggiSettoGenerico treats the last loop as the outer perimeter. The analytical model
-        /// must not be null, since GetCurves is called on it directly.
+        /// LeggiSettoGenerico treats the last loop as the outer perimeter. Returns null with nloop 0
+        /// when the wall has no analytical model.
         /// </summary>
         private RALRANORArrayForRevit.XYZArray[] Leggi_AnaliticoSetto(Autodesk.Revit.DB.Wall muro, out int nloop)
         {
@@ -2173,6 +2180,8 @@ namespace CDSRevitDLL
 
             loopE.Initialize();
             nloop = 0;
+            if (aM == null)
+                return null;
             int p1 = aM.GetCurves(AnalyticalCurveType.ActiveCurves).Count;
             Autodesk.Revit.DB.XYZ Pi, Pf, Pold;
             bool nuovoloop = true;

@@ -46,9 +46,10 @@ namespace CDSRevitDLL
 
         private void RALRANORToolForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Closing is always cancelled, so the single instance kept by the command survives and
-            // can be shown again.
+            // Closing is always cancelled and the form hidden instead, so the single instance kept
+            // by the command survives and can be shown again.
             e.Cancel = true;
+            Hide();
         }
 
         private void RALRANORToolForm_FormClosed(object sender, FormClosedEventArgs e)

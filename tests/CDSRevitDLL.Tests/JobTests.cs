@@ -13,12 +13,13 @@ namespace CDSRevitDLL.Tests
     public class JobTests
     {
         [Fact]
-        public void R1_ExecuteShowsTheSameToolbarWhichDoesNotClose()
+        public void R1_ExecuteShowsTheSameToolbarWhichCloseOnlyHides()
         {
             RALRANORToolForm first = Host.Execute(new Model());
+            Assert.False(Host.OnUi(() => { first.Close(); return first.Visible; }));
             RALRANORToolForm second = Host.Execute(new Model());
             Assert.Same(first, second);
-            Assert.True(Host.OnUi(() => { second.Close(); return second.Visible; }));
+            Assert.True(Host.OnUi(() => second.Visible));
         }
 
         [Fact]

@@ -68,9 +68,11 @@ namespace CDSRevitDLL.Tests
         {
             Model m = new Model();
             m.Level(3);
-            FamilyInstance beam = m.Beam("b=0.3;h=0.6;" + type, P(0, 0, 3), P(5, 0, 3));
-            if (vert >= 0) beam.Parameters.Add(new Parameter(BuiltInParameter.Y_OFFSET_VALUE, vert));
-            if (oriz >= 0) beam.Parameters.Add(new Parameter(BuiltInParameter.Z_OFFSET_VALUE, oriz));
+            // Beams always carry the offset lengths beside the justification codes.
+            FamilyInstance beam = m.Beam("b=0.3;h=0.6;" + type, P(0, 0, 3), P(5, 0, 3),
+                new Parameter(BuiltInParameter.Y_OFFSET_VALUE, 0.0), new Parameter(BuiltInParameter.Z_OFFSET_VALUE, 0.0));
+            if (vert >= 0) beam.Parameters.Add(new Parameter(BuiltInParameter.Y_JUSTIFICATION, vert));
+            if (oriz >= 0) beam.Parameters.Add(new Parameter(BuiltInParameter.Z_JUSTIFICATION, oriz));
             Host.Export(m);
             string[] inter = Host.Lines("OutCadToInterm.txt");
             Assert.Contains(zi, inter);
@@ -90,6 +92,20 @@ namespace CDSRevitDLL.Tests
             Host.Export(m);
             AssertBlock("OutCadToInterm.txt", new[] { "4 'Tipo SETTO", "0.25 'Spessore ", "4 'NVERTICI PERIMETRO ESTERNO" }.Concat(Vertici(outer))
                 .Concat(new[] { "2 'Numero Fori Setto", "4 'NVERTICI FORO 1" }).Concat(Vertici(h2)).Concat(new[] { "4 'NVERTICI FORO 2" }).Concat(Vertici(h1)).ToArray());
+        }
+
+        [Fact]
+        public void ElementsWithTheAnalyticalModelOffAreExportedWithoutIt()
+        {
+            Model m = new Model();
+            Level l0 = m.Level(0), l1 = m.Level(3);
+            m.Column(l0, l1, 0).AnalyticalModel = null;
+            m.Beam("b=0.3;h=0.5", P(0, 0, 3), P(5, 0, 3)).AnalyticalModel = null;
+            m.Select(new Wall { StructuralUsage = StructuralWallUsage.Bearing, Width = Ft(0.3) }, m.Type(new WallType { Name = "W" }), "Muri");
+            Assert.Equal("Numero elementi strutturali riconosciuti :3", Host.Export(m)[0]);
+            string[] inter = Host.Lines("OutCadToInterm.txt");
+            Assert.Equal(2, inter.Count(l => l == "-1' Id Modello analitico"));
+            Assert.DoesNotContain("4 'Tipo SETTO", inter);
         }
 
         [Fact]
