@@ -39,7 +39,8 @@ namespace MisaLin
                 }
                 i++;
             }
-            while (data.PeekChar() > 0);
+            // Every 111-byte record is read, deleted ones included, up to the end of the file.
+            while (111 * (i - 1) < data.BaseStream.Length);
             data.Close();
             this.load_status = false;
             return true;

@@ -80,15 +80,12 @@ namespace MisaLin
                 case ArchiveType.STEEL:
                     cds_steel_archive_ = new SteelArchive();
                     result = cds_steel_archive_.Load(OutPutDataPath());
-                    result = true;
                     break;
                 case ArchiveType.ALL:
                     cds_concrete_archive_ = new ConcreteArchive();
                     result = cds_concrete_archive_.Load(OutPutDataPath());
-                    result = true;
                     cds_steel_archive_ = new SteelArchive();
-                    result = cds_steel_archive_.Load(OutPutDataPath());
-                    result = true;
+                    result = cds_steel_archive_.Load(OutPutDataPath()) && result;
                     break;                   
             }
             return result;

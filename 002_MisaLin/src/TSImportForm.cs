@@ -247,10 +247,12 @@ namespace MisaLin
                     {
                         textBox.Text = open.FileName;
                     }
+                    open.Dispose();
                 };
 
                 if (form.ShowDialog() == DialogResult.OK)
                     ifc_file = textBox.Text;
+                form.Dispose();
             }));
             return ifc_file;
         }
@@ -488,6 +490,8 @@ namespace MisaLin
             {
                 // The caption shows the model being read and is not restored afterwards.
                 this.Text = caption_ + ": " + active_model;
+                // The reader can't be swapped while it runs.
+                groupBoxObjImp.Enabled = false;
                 // The finally below restores buttons and progress even if Start or Join throws.
                 try
                 {
@@ -522,6 +526,7 @@ namespace MisaLin
                 finally
                 {
                     // Init default the UI components!
+                    groupBoxObjImp.Enabled = true;
                     buttonStopImport.Enabled = false;
                     buttonImp.Enabled = true;
                     buttonOptions.Enabled = reader_.HasOptions();
@@ -565,11 +570,10 @@ namespace MisaLin
         private void buttonStopImport_Click(object sender, EventArgs e)
         {
             // Stop only asks the worker to end. The wait loop in buttonImp_Click notices when it
-            // does and restores the form.
+            // does and restores the form, Import included.
             if (reader_ != null)
                 reader_.Stop();
            
-            buttonImp.Enabled = true;
             buttonOptions.Enabled = true;
             buttonStopImport.Enabled = false;
             labelObjsCount.Text = "0/0";

@@ -671,13 +671,14 @@ namespace MisaLin
                     vett2.Normalize();
                     // The second stud is written only when p3 to p4 is also vertical and has the
                     // same length as the first segment within 1e-7. It is written with the first
-                    // segment's length.
+                    // segment's length, centred on the end of p3 to p4 nearest the stud reference.
                     if (Math.Abs(Math.Abs(vett2.Dot(new Vector(0, 0, 1))) - 1) < 0.0000001 && Math.Abs(stud_lenght - stud_lenght2) < 0.0000001)
                     {
-                        Point correct_origin2 = new Point(p_origin.X - vett2.X, p_origin.Y - vett2.Y, p_origin.Z - vett2.Z);
-                        Point correct_point2 = new Point(p_origin.X + vett2.X, p_origin.Y + vett2.Y, p_origin.Z + vett2.Z);
+                        Point p_origin2 = (new Vector(p3 - p_origin).GetLength() < new Vector(p4 - p_origin).GetLength()) ? p3 : p4;
+                        Point correct_origin2 = new Point(p_origin2.X - vett2.X, p_origin2.Y - vett2.Y, p_origin2.Z - vett2.Z);
+                        Point correct_point2 = new Point(p_origin2.X + vett2.X, p_origin2.Y + vett2.Y, p_origin2.Z + vett2.Z);
                         Vector vp2 = new Vector(correct_point2 - correct_origin2);
-                        csystem.AxisX = (axisx_axisy_cross.Dot(x_axis) > 0) ? axisx_axisy_cross : -1 * axisx_axisy_cross;
+                        csystem.AxisX = (axisx_axisy_cross.Dot(vett2) > 0) ? axisx_axisy_cross : -1 * axisx_axisy_cross;
 
                         // This writes a second record with the same description, so it reuses the
                         // archive id of the first stud.
@@ -856,9 +857,9 @@ namespace MisaLin
 
             ArrayList weld_geom = weld.GetWeldGeometries();
 
-            // Welds with more than two geometries are skipped entirely. The first geometry uses
+            // Welds with no geometry or more than two are skipped entirely. The first geometry uses
             // the above values and the second uses the below values.
-            if (weld_geom.Count > 2)
+            if (weld_geom.Count == 0 || weld_geom.Count > 2)
                 return false;
 
             Tekla.Structures.Model.Welding.WeldGeometry wg = weld_geom[0] as Tekla.Structures.Model.Welding.WeldGeometry;

@@ -42,6 +42,17 @@ namespace MisaLin.Tests
             Assert.Equal(new[] { "HEA200", "IPE300", "HEB200", "TUBO 193.7X8" }, steel.GetList());
             string name = "TUBO 193.7X8";
             Assert.Equal(4, steel.GetId(ref name));
+
+            // A deleted section (first flag 0) is skipped and the ones after it still load.
+            using (var f = File.OpenWrite(dir_ + "PROFILI.DAT"))
+            {
+                f.Position = 111;
+                f.WriteByte(0);
+            }
+            steel = new SteelArchive();
+            Assert.True(steel.Load(dir_));
+            Assert.Equal(new[] { "HEA200", "HEB200", "TUBO 193.7X8" }, steel.GetList());
+            Assert.Equal(4, steel.GetId(ref name));
         }
 
         [Fact]

@@ -54,11 +54,18 @@ namespace MisaLin.Tests
         public void StopEndsTheRunningImportBeforeAnythingIsWritten()
         {
             List<string> seen;
+            bool? choice = null;
             using (var form = Open("Joint"))
             {
                 // The joint's last element gives a warning: Stop is clicked while the reader shows it.
-                ((ListBox)Get(form, "listBoxMessages")).SelectedIndexChanged += (s, e) => Call(form, "buttonStopImport_Click");
+                ((ListBox)Get(form, "listBoxMessages")).SelectedIndexChanged += (s, e) =>
+                {
+                    choice = choice ?? ((GroupBox)Get(form, "groupBoxObjImp")).Enabled;
+                    Call(form, "buttonStopImport_Click");
+                };
                 seen = Run(form);
+                Assert.False(choice);
+                Assert.True(((GroupBox)Get(form, "groupBoxObjImp")).Enabled);
                 Assert.True(((Button)Get(form, "buttonImp")).Enabled);
                 Assert.False(((Button)Get(form, "buttonStopImport")).Enabled);
             }
@@ -68,6 +75,7 @@ namespace MisaLin.Tests
 
         [Theory] // T8: the file is rewritten with text, or removed when text is null
         [InlineData("Analysis", "ralranor/RalranorInstallazione.ini", "[CDS]", "Error: Failed to load CDSWin Archive.")]
+        [InlineData("Analysis", "cds/dati/PROFILI.DAT", null, "Error: Failed to load CDSWin Archive.")]
         [InlineData("Joint", "joint.model", null, "Error: Failed to connect to Tekla Structure! Run Tekla Structure.")]
         [InlineData("Joint", "joint.model", "Model name=", "No model found: No model to read. Please, load a project with a valid analysis model or select a steel joint!")]
         [InlineData("Joint", "joint.model", "Model name=J\nConnection id=1", "ERROR: No Steel Joint selected!")]

@@ -135,7 +135,9 @@ namespace MisaLin.Tests
         [InlineData(0, 0, 0)]
         public void WeldsGetOneRecordPerPolygonSegmentAtTheSmallerOfSizeAndThroat(double size, double throat, int height)
         {
-            Write("Weld id=2 parent=1 typeabove=WELD_TYPE_FILLET sizeabove=" + size + " throatabove=" + throat +
+            // A weld without geometry is skipped.
+            Write("Weld id=3 parent=1 typeabove=WELD_TYPE_FILLET sizeabove=6\n" +
+                  "Weld id=2 parent=1 typeabove=WELD_TYPE_FILLET sizeabove=" + size + " throatabove=" + throat +
                   " above=0,0,0,100,0,0,100,100,0,0,100,0 origin=0,0,10", out var records, out var archive);
 
             if (height == 0)
@@ -182,6 +184,9 @@ namespace MisaLin.Tests
             Assert.Equal(new[] { 2f, 19f, 20f }, new[] { archive[0].Shape, archive[0].Diameter, archive[0].Hole });
             Assert.All(records, r => Assert.Equal(1, r.Header[2]));
             Assert.Equal(new float[] { 0, 0, 1 }, new[] { records[0].Frame[1], records[0].Frame[4], records[0].Frame[7] });
+            // The second stud stands on its own leg, at the end nearest the first stud's point.
+            if (count == 2)
+                Assert.Equal(new float[] { 50, 0, 1, 50, 0, -1 }, records[1].P1P2);
             if (contour.Split(',').Length == 12)
                 Assert.Equal(new float[] { 0, 0, -1, 0, 0, 1 }, records[0].P1P2);
             else
