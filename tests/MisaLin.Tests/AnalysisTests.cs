@@ -31,7 +31,7 @@ namespace MisaLin.Tests
             return Enumerable.Range(0, b.Length / 28).Select(r => Enumerable.Range(0, 14).Select(i => BitConverter.ToInt16(b, r * 28 + i * 2)).ToArray()).ToArray();
         }
 
-        [Fact] // T2
+        [Fact]
         public void ImportWritesNodesBarsAndTheCatalogueAndASecondImportAddsNothing()
         {
             // Both imports run in the same window, as the completion message invites.
@@ -54,7 +54,7 @@ namespace MisaLin.Tests
             Assert.Equal(6 * 20, new FileInfo(Data("INERZIE.DAT")).Length);
         }
 
-        [Theory] // T5
+        [Theory]
         [InlineData("HEB200", 10, 3)]
         [InlineData(null, 9, 2)]
         public void MissingSectionDialogNamesTheSectionUsed(string pick, int bars, int seventh)
@@ -68,7 +68,7 @@ namespace MisaLin.Tests
             Assert.Equal(pick == null, seen.Any(s => s.EndsWith("WARNING: Member 202 (HE200A, S275) not imported: no CDS Win section")));
         }
 
-        [Theory] // T6
+        [Theory]
         [InlineData("Wind", "Number of bars written: 2")]
         [InlineData(null, "ERROR: No analysis model selected!")]
         public void AnalysisModelChoiceReadsThePickedModel(string pick, string message)
@@ -81,7 +81,7 @@ namespace MisaLin.Tests
             Assert.Equal(pick != null, File.Exists(Data("Aste.dat")));
         }
 
-        [Theory] // T4
+        [Theory]
         [InlineData(DialogResult.OK, "Number of nodes written: 11")]
         [InlineData(DialogResult.Cancel, "Number of nodes written: 10")]
         public void OptionsOkKeepsTheNodeToleranceAndCancelDropsIt(DialogResult answer, string nodes)
@@ -96,7 +96,7 @@ namespace MisaLin.Tests
             Assert.Contains(seen, s => s.Contains(nodes));
         }
 
-        [Fact] // T7
+        [Fact]
         public void StopDuringTheImportWritesNothing()
         {
             long ascem = new FileInfo(Data("ASCEM.DAT")).Length;

@@ -19,7 +19,7 @@ namespace MisaLin.Tests
             return Data(Path.Combine("NODIFEM", file));
         }
 
-        [Theory] // T1
+        [Theory]
         [InlineData("Joint", typeof(TSSteelJointReader), false, true)]
         [InlineData("Analysis", typeof(TSAnalysisModelReader), true, false)]
         [InlineData("", typeof(TSAnalysisModelReader), true, true)]
@@ -34,7 +34,7 @@ namespace MisaLin.Tests
             }
         }
 
-        [Fact] // T3
+        [Fact]
         public void SteelJointImportWritesTheIfcExportAndTheNodifemFiles()
         {
             List<string> seen;
@@ -50,7 +50,7 @@ namespace MisaLin.Tests
             Assert.Equal(4 * 100, new FileInfo(Nodifem("ArchBullTiraf_XX.dat")).Length);
         }
 
-        [Fact] // T7
+        [Fact]
         public void StopEndsTheRunningImportBeforeAnythingIsWritten()
         {
             List<string> seen;
@@ -73,7 +73,7 @@ namespace MisaLin.Tests
             Assert.False(File.Exists(Nodifem("NodoFEMbulloni_XX.dat")));
         }
 
-        [Theory] // T8: the file is rewritten with text, or removed when text is null
+        [Theory] // the file is rewritten with text, or removed when text is null
         [InlineData("Analysis", "ralranor/RalranorInstallazione.ini", "[CDS]", "Error: Failed to load CDSWin Archive.")]
         [InlineData("Analysis", "cds/dati/PROFILI.DAT", null, "Error: Failed to load CDSWin Archive.")]
         [InlineData("Joint", "joint.model", null, "Error: Failed to connect to Tekla Structure! Run Tekla Structure.")]

@@ -8,12 +8,12 @@ using static CDSRevitDLL.Tests.Model;
 namespace CDSRevitDLL.Tests
 {
     /// <summary>
-    /// One test a job, through the command, the toolbar and its buttons as the host starts them.
+    /// End to end, through the command, the toolbar and its buttons as the host starts them.
     /// </summary>
-    public class JobTests
+    public class ToolbarTests
     {
         [Fact]
-        public void R1_ExecuteShowsTheSameToolbarWhichCloseOnlyHides()
+        public void ExecuteShowsTheSameToolbarWhichCloseOnlyHides()
         {
             RALRANORToolForm first = Host.Execute(new Model());
             Assert.False(Host.OnUi(() => { first.Close(); return first.Visible; }));
@@ -23,7 +23,7 @@ namespace CDSRevitDLL.Tests
         }
 
         [Fact]
-        public void R2_StructureExportWritesTheFourFiles()
+        public void StructureExportWritesTheFourFiles()
         {
             Model m = new Model();
             Level top = m.Level(3), bottom = m.Level(0);
@@ -38,7 +38,7 @@ namespace CDSRevitDLL.Tests
         }
 
         [Fact]
-        public void R3_NodeExportAlsoWritesTheSatFile()
+        public void NodeExportAlsoWritesTheSatFile()
         {
             Model m = new Model();
             m.Level(0);
@@ -50,7 +50,7 @@ namespace CDSRevitDLL.Tests
         }
 
         [Fact]
-        public void R4_EveryElementKindWritesItsBlock()
+        public void EveryElementKindWritesItsBlock()
         {
             Model m = new Model();
             Level l0 = m.Level(0), l1 = m.Level(3);
@@ -84,7 +84,7 @@ namespace CDSRevitDLL.Tests
         }
 
         [Fact]
-        public void R5_NothingRecognisedShowsErrore()
+        public void NothingRecognisedShowsErrore()
         {
             Model m = new Model();
             m.Level(0);
