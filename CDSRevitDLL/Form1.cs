@@ -10,11 +10,6 @@ using System.IO;
 using Autodesk.Revit.DB;
 using System.Collections;
 
-using System.IO;
-
-using Autodesk.Revit.UI;
-using Autodesk.Revit.DB;
-
 
 
 namespace CDSRevitDLL
@@ -528,7 +523,7 @@ namespace CDSRevitDLL
         private void LeggiPilastro(Autodesk.Revit.DB.FamilyInstance Pilastro)
         {
             Autodesk.Revit.DB.LocationPoint Ploc = null;
-            int tiposez = 0;
+            int nparam = 0;
             int iseat = 0;
             double zsup, zinf, offTop, offBottom;
             Autodesk.Revit.DB.Level LivBot, LivTop;
@@ -536,7 +531,7 @@ namespace CDSRevitDLL
             int indicevicino = -1;
             double Hi, Hs, Bs, Bd;
             Ploc = Pilastro.Location as Autodesk.Revit.DB.LocationPoint;
-            TavolaParPilastro = LeggiSezioneBeam(Pilastro, out tiposez, out iseat, out Bs, out Bd, out Hi, out Hs);
+            TavolaParPilastro = LeggiSezioneBeam(Pilastro, out nparam, out iseat, out Hi, out Hs, out Bs, out Bd);
             Leggi_PianiPil_Top_Bottom(Pilastro, out LivBot, out LivTop, out offBottom, out offTop);
             zinf = Math.Round((LivBot.Elevation + offBottom) * Feet_met, 3);
             zsup = Math.Round((LivTop.Elevation + offTop) * Feet_met, 3);
@@ -548,7 +543,7 @@ namespace CDSRevitDLL
             Tw.WriteLine(indicevicino);
             Tw.WriteLine("3 'Tipo elemento =  (Pilastro)");
             Tw.WriteLine(iseat.ToString() + " 'Forma Sezione");
-            for (int i = 0; i < tiposez; i++)
+            for (int i = 0; i < nparam; i++)
             {
                 Tw.WriteLine(TavolaParPilastro[i].ToString() + "   'Par sez " + (i + 1).ToString());
             }
@@ -561,7 +556,7 @@ namespace CDSRevitDLL
             Scrivi_Header_ElementoInternedio(Pilastro, 1, 1);
             FormatoInt.WriteLine("3 'Tipo elemento =  (Pilastro)");
             FormatoInt.WriteLine(iseat.ToString() + " 'Forma Sezione");
-            for (int i = 0; i < tiposez; i++)
+            for (int i = 0; i < nparam; i++)
             {
                 FormatoInt.WriteLine((TavolaParPilastro[i] / 100).ToString() + "   'Par sez " + (i + 1).ToString());
             }
@@ -1375,7 +1370,6 @@ namespace CDSRevitDLL
             foreach (Autodesk.Revit.DB.ElementId elemId in Selezione.GetElementIds() )
             {
                 Autodesk.Revit.DB.Element elem = MyDoc.Document.GetElement(elemId);
-                string n1 = elem.Name;
                 if (elem is Autodesk.Revit.DB.FamilyInstance)
                 {
                     Autodesk.Revit.DB.FamilyInstance famIstance1 = elem as Autodesk.Revit.DB.FamilyInstance;
@@ -1621,16 +1615,16 @@ namespace CDSRevitDLL
         /// </summary>
         private double EstraiAngoloDaParametro(Autodesk.Revit.DB.Parameter aParam)
         {
-            double EstraiAngoloDaParametro = 0.0;
+            double retvalue = 0.0;
             if (aParam.StorageType==StorageType.Double)
             { 
-                EstraiAngoloDaParametro = Math.Round(aParam.AsDouble() * 180 / Math.PI, 5);
+                retvalue = Math.Round(aParam.AsDouble() * 180 / Math.PI, 5);
             }
             if (aParam.StorageType==StorageType.Integer)
             { 
-                EstraiAngoloDaParametro = aParam.AsInteger();
+                retvalue = aParam.AsInteger();
             }
-            return EstraiAngoloDaParametro;
+            return retvalue;
         }
         /// <summary>
         /// Returns 1 for names longer than 9 characters that start with "RALRANOR_" in any letter case.
@@ -1678,30 +1672,30 @@ namespace CDSRevitDLL
         /// </summary>
         private double EstraiLunghezzaDaParametro(Autodesk.Revit.DB.Parameter aParam)
         {
-            double EstraiLunghezzaDaParametro = 0.0;
+            double retvalue = 0.0;
             if (aParam.StorageType == StorageType.Double)
             {
-                EstraiLunghezzaDaParametro = Math.Round(aParam.AsDouble() * Feet_met, 3);
+                retvalue = Math.Round(aParam.AsDouble() * Feet_met, 3);
             }
             if (aParam.StorageType==StorageType.Integer)
             { 
-                EstraiLunghezzaDaParametro = Math.Round(aParam.AsInteger()* Feet_met, 3);
+                retvalue = Math.Round(aParam.AsInteger()* Feet_met, 3);
             }
-            return EstraiLunghezzaDaParametro;
+            return retvalue;
         }
         /// <summary>
         /// Any storage type other than integer gives 0.
         /// </summary>
         private int EstraiInteroDaParametro(Autodesk.Revit.DB.Parameter aParam)
         {
-            int EstraiInteroDaParametro = 0;
+            int retvalue = 0;
             switch (aParam.StorageType)
             {
  		        case StorageType.Integer:
-                    EstraiInteroDaParametro = aParam.AsInteger();
+                    retvalue = aParam.AsInteger();
                         break;
             }
-            return EstraiInteroDaParametro;
+            return retvalue;
 
         }
 
@@ -2003,7 +1997,6 @@ namespace CDSRevitDLL
             if (aM == null)
                 return null;
             loopE.Initialize();
-            int p1 = aM.GetCurves(AnalyticalCurveType.ActiveCurves).Count;
             Autodesk.Revit.DB.XYZ Pi, Pf, Pold;
             bool nuovoloop = true;
             Pold = new Autodesk.Revit.DB.XYZ(0, 0, 0);
@@ -2182,7 +2175,6 @@ namespace CDSRevitDLL
             nloop = 0;
             if (aM == null)
                 return null;
-            int p1 = aM.GetCurves(AnalyticalCurveType.ActiveCurves).Count;
             Autodesk.Revit.DB.XYZ Pi, Pf, Pold;
             bool nuovoloop = true;
             Pold = new Autodesk.Revit.DB.XYZ(0, 0, 0);
@@ -2461,10 +2453,10 @@ namespace CDSRevitDLL
                 {
                     //**********  Esame lista livelli  **************************
                     if ((newLivello[j].tipolivello != -9999)
-                    && ((double)newLivello[j].quota < zmin))
+                    && (newLivello[j].quota < zmin))
                     {
                         indicemin = j;
-                        zmin = (double)newLivello[j].quota;
+                        zmin = newLivello[j].quota;
                     }
                 }
                 if (indicemin >= 0)

@@ -47,7 +47,7 @@ namespace CDSRevitDLL
             this.toolButtesportaCDS.Size = new System.Drawing.Size(66, 66);
             this.toolButtesportaCDS.Text = "toolStripButton1";
             this.toolButtesportaCDS.ToolTipText = "Esporta struttura in CDSWin";
-            this.toolButtesportaCDS.Click += new System.EventHandler(this.toolStripButton1_Click);
+            this.toolButtesportaCDS.Click += new System.EventHandler(this.toolButtesportaCDS_Click);
             // 
             // ToolExportCDJ
             // 

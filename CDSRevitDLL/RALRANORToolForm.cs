@@ -35,7 +35,7 @@ namespace CDSRevitDLL
 
         }
 
-        private void toolStripButton1_Click(object sender, EventArgs e)
+        private void toolButtesportaCDS_Click(object sender, EventArgs e)
         {
             
             Form1 aForm = new Form1(leggiComandoRevit());
