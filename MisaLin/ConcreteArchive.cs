@@ -188,8 +188,8 @@ namespace MisaLin
                         // Every ASCEM record totals 96 bytes: a type float, the parameters in cm
                         // and zero padding.
                         bad.Write(Convert.ToSingle(ConcreteProfile.ProfileType.R));
-                        bad.Write(Convert.ToSingle(paramaters[0]) / (float)10);
-                        bad.Write(Convert.ToSingle(paramaters[1]) / (float)10);
+                        bad.Write(Convert.ToSingle(paramaters[0]) / 10);
+                        bad.Write(Convert.ToSingle(paramaters[1]) / 10);
                         byte[] zeros = new byte[84];
                         bad.Write(zeros);
                     }
@@ -197,19 +197,19 @@ namespace MisaLin
                     {
                         bad.Write(Convert.ToSingle(ConcreteProfile.ProfileType.C));
                         // The key holds the diameter in mm; the file holds the radius in cm, as Load reads it.
-                        bad.Write(Convert.ToSingle(paramaters[0]) / (float)20);
+                        bad.Write(Convert.ToSingle(paramaters[0]) / 20);
                         byte[] zeros = new byte[88];
                         bad.Write(zeros);
                     }
                     else if (name_param[0] == "T")
                     {
                         bad.Write(Convert.ToSingle(ConcreteProfile.ProfileType.T));
-                        bad.Write(Convert.ToSingle(paramaters[0]) / (float)10);
-                        bad.Write(Convert.ToSingle(paramaters[1]) / (float)10);
-                        bad.Write(Convert.ToSingle(paramaters[2]) / (float)10);
-                        bad.Write(Convert.ToSingle(paramaters[3]) / (float)10);
-                        bad.Write(Convert.ToSingle(paramaters[4]) / (float)10);
-                        bad.Write(Convert.ToSingle(paramaters[5]) / (float)10);
+                        bad.Write(Convert.ToSingle(paramaters[0]) / 10);
+                        bad.Write(Convert.ToSingle(paramaters[1]) / 10);
+                        bad.Write(Convert.ToSingle(paramaters[2]) / 10);
+                        bad.Write(Convert.ToSingle(paramaters[3]) / 10);
+                        bad.Write(Convert.ToSingle(paramaters[4]) / 10);
+                        bad.Write(Convert.ToSingle(paramaters[5]) / 10);
                         byte[] zeros = new byte[68];
                         bad.Write(zeros);
                     }
@@ -221,27 +221,27 @@ namespace MisaLin
                         bad.Write(Convert.ToSingle(6));
                         bad.Write(Convert.ToSingle(8));
 
-                        bad.Write(Convert.ToSingle(paramaters[0]) / (float)10);
-                        bad.Write(Convert.ToSingle(paramaters[0]) / (float)10);
+                        bad.Write(Convert.ToSingle(paramaters[0]) / 10);
+                        bad.Write(Convert.ToSingle(paramaters[0]) / 10);
 
                         bad.Write(Convert.ToSingle(0));
                         bad.Write(Convert.ToSingle(0));
 
-                        bad.Write((Convert.ToSingle(paramaters[0]) + Convert.ToSingle(paramaters[1]) + Convert.ToSingle(paramaters[2])) / (float)10);
-                        bad.Write((Convert.ToSingle(paramaters[0]) + Convert.ToSingle(paramaters[1]) + Convert.ToSingle(paramaters[2])) / (float)10);
-                        bad.Write((Convert.ToSingle(paramaters[0]) + Convert.ToSingle(paramaters[1])) / (float)10);
-                        bad.Write((Convert.ToSingle(paramaters[0]) + Convert.ToSingle(paramaters[1])) / (float)10);
+                        bad.Write((Convert.ToSingle(paramaters[0]) + Convert.ToSingle(paramaters[1]) + Convert.ToSingle(paramaters[2])) / 10);
+                        bad.Write((Convert.ToSingle(paramaters[0]) + Convert.ToSingle(paramaters[1]) + Convert.ToSingle(paramaters[2])) / 10);
+                        bad.Write((Convert.ToSingle(paramaters[0]) + Convert.ToSingle(paramaters[1])) / 10);
+                        bad.Write((Convert.ToSingle(paramaters[0]) + Convert.ToSingle(paramaters[1])) / 10);
 
                         bad.Write(Convert.ToSingle(0));
                         bad.Write(Convert.ToSingle(0));
                         bad.Write(Convert.ToSingle(0));
 
-                        bad.Write((Convert.ToSingle(paramaters[4])) / (float)10);
-                        bad.Write((Convert.ToSingle(paramaters[4])) / (float)10);
-                        bad.Write((Convert.ToSingle(paramaters[4]) + Convert.ToSingle(paramaters[3])) / (float)10);
-                        bad.Write((Convert.ToSingle(paramaters[4]) + Convert.ToSingle(paramaters[3])) / (float)10);
-                        bad.Write((Convert.ToSingle(paramaters[4])) / (float)10);
-                        bad.Write((Convert.ToSingle(paramaters[4])) / (float)10);
+                        bad.Write(Convert.ToSingle(paramaters[4]) / 10);
+                        bad.Write(Convert.ToSingle(paramaters[4]) / 10);
+                        bad.Write((Convert.ToSingle(paramaters[4]) + Convert.ToSingle(paramaters[3])) / 10);
+                        bad.Write((Convert.ToSingle(paramaters[4]) + Convert.ToSingle(paramaters[3])) / 10);
+                        bad.Write(Convert.ToSingle(paramaters[4]) / 10);
+                        bad.Write(Convert.ToSingle(paramaters[4]) / 10);
 
                         bad.Write(Convert.ToSingle(0));
                         bad.Write(Convert.ToSingle(0));
@@ -265,7 +265,7 @@ namespace MisaLin
                     bai.Write(Convert.ToSingle(tuple.Item4));
                     // The last key field is always l_mgr. Each INERZIE record is 20 bytes: ixg,
                     // iyg, ixy, area and mid-span length.
-                    bai.Write(Convert.ToSingle(paramaters[paramaters.Count() - 1]) / (float)10); // lunghezza mezzeria
+                    bai.Write(Convert.ToSingle(paramaters[paramaters.Count() - 1]) / 10); // lunghezza mezzeria
                 }
             }
 

@@ -105,12 +105,12 @@ namespace MisaLin
             // Geometry fills slots 2+ii up to the upper bound, and that last slot holds the steel
             // type.
             for (int i = 1; i <= blocco_dati - 1; i++)
-                dati_geomh[i + 1 + ii] = (float)reader.ReadSingle();
+                dati_geomh[i + 1 + ii] = reader.ReadSingle();
 
             dati_inerz = new float[blocco_risul + 1];
             // Fourteen section properties fill slots 1 to 14, and slot 0 is unused.
             for (int i = 1; i <= blocco_risul; i++)
-                dati_inerz[i] = (float)reader.ReadSingle();
+                dati_inerz[i] = reader.ReadSingle();
         }
         private void ReadProfile(ref BinaryReader reader, Int16 ntipo, ref float[] dati_geomh, ref float[] dati_inerz, ref Int16 fl_exist, ref Int16 fl_formah, ref string nome_pr)
         {
@@ -141,7 +141,7 @@ namespace MisaLin
             result.width_max_ = 0;
             result.base_ = 0;
             result.height_ = 0;
-            result.module_elastic_ = 0; ;
+            result.module_elastic_ = 0;
             result.ix_ = 0;
             result.wx_ = 0;
             result.a_ = 0;

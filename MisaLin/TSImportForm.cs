@@ -259,7 +259,6 @@ namespace MisaLin
 
         public void ShowNoMatchingSection(string name, System.Collections.Generic.List<string> list)
         {
-            string section_name = name;
             if (reader_.ThreadStopped())
                 return;
 
@@ -276,7 +275,7 @@ namespace MisaLin
                 {
                     no_sec_form.SetCaption("Missing Section");
                     no_sec_form.SetLabelInfo("The sequent section has no match in CDS Win Archive:");
-                    no_sec_form.SetName(section_name);
+                    no_sec_form.SetName(name);
                     no_sec_form.SetLabelInfo2("Select the maching section in the below list. If no one match the Tekla Structure section, create a new section in CDS Win and run again the importation process.");
                     no_sec_form.SetList(ref list);
 
@@ -286,7 +285,7 @@ namespace MisaLin
                         // Cancel or an empty selection records no mapping, so the section stays
                         // unmatched.
                         if (name2 != "")
-                            reader_.cds_archive.AddMissingMacth(section_name, name2);
+                            reader_.cds_archive.AddMissingMacth(name, name2);
                     }
                 }));
             }));
@@ -298,7 +297,6 @@ namespace MisaLin
         /// </summary>
         public string ShowSelectAnalyticModel(string prj_name, System.Collections.Generic.List<string> list)
         {
-            string phisical_model_name = prj_name;
             string selected_model_name = null;
             if (reader_.ThreadStopped())
                 return null;
@@ -313,7 +311,7 @@ namespace MisaLin
                 {
                     ams_form.SetCaption("Analytic Models");
                     ams_form.SetLabelInfo("The project you are trying to import:");
-                    ams_form.SetName(phisical_model_name);
+                    ams_form.SetName(prj_name);
                     ams_form.SetLabelInfo2("Has many analytic models, select the one you want to import in the list below.");
                     ams_form.SetList(ref list);
 
@@ -352,7 +350,7 @@ namespace MisaLin
                 for (int i = 0; i < op.Count; i++)
                 {
                     // every row has equal height
-                    glayout_manager.RowStyles.Add(new RowStyle(SizeType.Percent, (float)(100 / op.Count)));
+                    glayout_manager.RowStyles.Add(new RowStyle(SizeType.Percent, 100 / op.Count));
 
                     Label optLabel = new Label();
                     optLabel.Location = new System.Drawing.Point(x_pos, y_pos);

@@ -193,13 +193,11 @@ namespace MisaLin
                         }
                         else if (sub_obj is PolyBeam)                                   // add poly beam stud
                         {
-                            PolyBeam poly = sub_obj as PolyBeam;
-                            poly_beam_studs_.Add(poly);
+                            poly_beam_studs_.Add(sub_obj as PolyBeam);
                         }
                         else if (sub_obj is BoltArray)                                  // add bolt array
                         {
-                            BoltArray ba = sub_obj as BoltArray;
-                            bolt_arrays_.Add(ba);
+                            bolt_arrays_.Add(sub_obj as BoltArray);
                         }
                         else if (sub_obj is Weld)                                       // add weld
                         {
@@ -212,8 +210,7 @@ namespace MisaLin
                         }
                         else if (sub_obj is BooleanPart)                                // add BooleanPart stud
                         {
-                            BooleanPart bp = sub_obj as BooleanPart;
-                            boolean_part_studs_.Add(bp);
+                            boolean_part_studs_.Add(sub_obj as BooleanPart);
                         }
                         else
                             imp_form_.AddErrorMessage("WARNING: " + sub_obj.ToString() + " steel joint element not imported ");
@@ -300,7 +297,7 @@ namespace MisaLin
 
             bs.lives_ = 1;                              // lives_
             bs.shape_ = shape;                          // shape_
-            bs.class_ = (float)4;                       // class_
+            bs.class_ = 4;                              // class_
             bs.bolt_diameter_ = bolt_diameter;          // bolt_diameter_
             bs.hole_diameter_ = hole_diameter;          // hole_diameter_
             bs.preload_percentage_ = 0;                 // preload_percentage_
@@ -335,10 +332,10 @@ namespace MisaLin
                 bf.Write((Int16)1);                                     // lives_
                 bf.Write(shape);                                        // shape_
                 bf.Write((float)4);                                     // class_
-                bf.Write((float)(bolt_diameter));                       // bolt_diameter_
-                bf.Write((float)(hole_diameter));                       // hole_diameter_
+                bf.Write(bolt_diameter);                                // bolt_diameter_
+                bf.Write(hole_diameter);                                // hole_diameter_
                 bf.Write((float)0);                                     // preload_percentage_
-                bf.Write((float)(stud_lenght));                         // stud_lenght_
+                bf.Write(stud_lenght);                                  // stud_lenght_
                 bf.Write((Int16)300);                                   // stud_cls_
                 bf.Write((Int16)0);                                     // ending_traction_existence_
                 bf.Write((float)0);                                     // ending_traction_
@@ -365,25 +362,25 @@ namespace MisaLin
             // of AxisY. All X values come first, then all Y, then all Z. The shift is added to all
             // three points. For example, with origin (0,0,0), AxisX (1,0,0), AxisY (0,1,0) and
             // shift (0,0,30), z_p is written as 30, 30, 30.
-            bf.Write((float)Convert.ToSingle(origin.X + shift.X));                              // x_p[0]
-            bf.Write((float)Convert.ToSingle(origin.X + csystem.AxisX.X + shift.X));     // x_p[1]
-            bf.Write((float)Convert.ToSingle(origin.X + csystem.AxisY.X + shift.X));     // x_p[2]
+            bf.Write(Convert.ToSingle(origin.X + shift.X));                                     // x_p[0]
+            bf.Write(Convert.ToSingle(origin.X + csystem.AxisX.X + shift.X));            // x_p[1]
+            bf.Write(Convert.ToSingle(origin.X + csystem.AxisY.X + shift.X));            // x_p[2]
 
-            bf.Write((float)Convert.ToSingle(origin.Y + shift.Y));                              // y_p[0]
-            bf.Write((float)Convert.ToSingle(origin.Y + csystem.AxisX.Y + shift.Y));     // y_p[1]
-            bf.Write((float)Convert.ToSingle(origin.Y + csystem.AxisY.Y + shift.Y));     // y_p[2]
+            bf.Write(Convert.ToSingle(origin.Y + shift.Y));                                     // y_p[0]
+            bf.Write(Convert.ToSingle(origin.Y + csystem.AxisX.Y + shift.Y));            // y_p[1]
+            bf.Write(Convert.ToSingle(origin.Y + csystem.AxisY.Y + shift.Y));            // y_p[2]
 
-            bf.Write((float)Convert.ToSingle(origin.Z + shift.Z));                              // z_p[0]
-            bf.Write((float)Convert.ToSingle(origin.Z + csystem.AxisX.Z + shift.Z));     // z_p[1]
-            bf.Write((float)Convert.ToSingle(origin.Z + csystem.AxisY.Z + shift.Z));     // z_p[2]
+            bf.Write(Convert.ToSingle(origin.Z + shift.Z));                                     // z_p[0]
+            bf.Write(Convert.ToSingle(origin.Z + csystem.AxisX.Z + shift.Z));            // z_p[1]
+            bf.Write(Convert.ToSingle(origin.Z + csystem.AxisY.Z + shift.Z));            // z_p[2]
 
             // The point is written without the shift, unlike the system points above.
-            bf.Write((float)Convert.ToSingle(p.X));                                             // x_fr
-            bf.Write((float)Convert.ToSingle(p.Y));                                             // y_fr
-            bf.Write((float)Convert.ToSingle(p.Z));                                             // z_fr
+            bf.Write(Convert.ToSingle(p.X));                                                    // x_fr
+            bf.Write(Convert.ToSingle(p.Y));                                                    // y_fr
+            bf.Write(Convert.ToSingle(p.Z));                                                    // z_fr
 
-            bf.Write((float)Convert.ToSingle(0));                                         // shift_x
-            bf.Write((float)Convert.ToSingle(0));                                         // shift_y
+            bf.Write(Convert.ToSingle(0));                                                // shift_x
+            bf.Write(Convert.ToSingle(0));                                                // shift_y
         }
 
         // write the spoecific header info of a stud or bolt
@@ -430,7 +427,7 @@ namespace MisaLin
 
             bf.Write((Int16)(0));                           // ending_traction_existence_
             bf.Write((Int16)(0));                           // tight_stud_with_resin_
-            bf.Write((Int16)(tensionato));                  // show_bolt_torque_
+            bf.Write(tensionato);                           // show_bolt_torque_
             bf.Write((Int16)(0));                           // dim_dummy_
 
             byte[] dummy = new byte[4 * 14];
@@ -440,13 +437,13 @@ namespace MisaLin
         // write the stud or bolt head or tail or just axis coordinates
         private void WriteRecordP1P2Fields(ref BinaryWriter bf, Point p1, Point p2)
         {
-            bf.Write((float)Convert.ToSingle(p1.X));
-            bf.Write((float)Convert.ToSingle(p1.Y));
-            bf.Write((float)Convert.ToSingle(p1.Z));
+            bf.Write(Convert.ToSingle(p1.X));
+            bf.Write(Convert.ToSingle(p1.Y));
+            bf.Write(Convert.ToSingle(p1.Z));
 
-            bf.Write((float)Convert.ToSingle(p2.X));
-            bf.Write((float)Convert.ToSingle(p2.Y));
-            bf.Write((float)Convert.ToSingle(p2.Z));
+            bf.Write(Convert.ToSingle(p2.X));
+            bf.Write(Convert.ToSingle(p2.Y));
+            bf.Write(Convert.ToSingle(p2.Z));
         }
      
         // write the bolts of a bolt array, or store its positions when it holds no bolt
@@ -612,7 +609,6 @@ namespace MisaLin
                 {
                     Point p1 = contour_points[0] as Point;
                     Point p2 = contour_points[1] as Point;
-                    Point p3 = contour_points[2] as Point;
 
                     x_axis = new Vector(p2 - p1);
 
@@ -661,7 +657,6 @@ namespace MisaLin
                     // the contour ends.
                     Point correct_origin = new Point(p_origin.X - x_axis.X, p_origin.Y - x_axis.Y, p_origin.Z - x_axis.Z);
                     Point correct_point = new Point(p_origin.X + x_axis.X, p_origin.Y + x_axis.Y, p_origin.Z + x_axis.Z);
-                    Vector vp = new Vector(correct_point - correct_origin);
                     csystem.AxisX = (axisx_axisy_cross.Dot(x_axis) > 0) ? axisx_axisy_cross : -1 * axisx_axisy_cross;
 
                     WriteInnerStud(ref bf, ref bfa, diameter, diameter + 1, Convert.ToInt16(stud_lenght), csystem, correct_origin, correct_point);
@@ -677,7 +672,6 @@ namespace MisaLin
                         Point p_origin2 = (new Vector(p3 - p_origin).GetLength() < new Vector(p4 - p_origin).GetLength()) ? p3 : p4;
                         Point correct_origin2 = new Point(p_origin2.X - vett2.X, p_origin2.Y - vett2.Y, p_origin2.Z - vett2.Z);
                         Point correct_point2 = new Point(p_origin2.X + vett2.X, p_origin2.Y + vett2.Y, p_origin2.Z + vett2.Z);
-                        Vector vp2 = new Vector(correct_point2 - correct_origin2);
                         csystem.AxisX = (axisx_axisy_cross.Dot(vett2) > 0) ? axisx_axisy_cross : -1 * axisx_axisy_cross;
 
                         // This writes a second record with the same description, so it reuses the
@@ -700,7 +694,7 @@ namespace MisaLin
             // A boolean stud needs a Beam as the operative part (head or tail) and a Beam as the
             // father (axis). Anything else returns false.
             Beam solid = stud.OperativePart as Beam;            // stud head or tail//
-            Beam father = (stud as Tekla.Structures.Model.Boolean).Father as Beam;     // stud axis
+            Beam father = stud.Father as Beam;     // stud axis
 
             if (father == null || solid == null)                // return false if it isn't a stud 
                 return false;
@@ -769,7 +763,7 @@ namespace MisaLin
             // compute the plane coordinate system of the solid beam
             CoordinateSystem csystem = stud.GetCoordinateSystem();
             // The origin is moved 5 along the stud direction from min.
-            csystem.Origin = min + (Point)(lenght_vector.GetNormal() * 5);
+            csystem.Origin = min + lenght_vector.GetNormal() * 5;
             Vector axisx_axisy_cross = csystem.AxisX.Cross(csystem.AxisY);
             Vector band = (max - min);
             // AxisX is the plane normal, flipped if needed to point from min towards max.

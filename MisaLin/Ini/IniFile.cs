@@ -52,7 +52,7 @@ namespace Ini
             // The 255-character buffer includes the terminator, so longer values come back cut. A
             // missing key or file returns the empty default.
             StringBuilder temp = new StringBuilder(255);
-            int i = GetPrivateProfileString(Section, Key, "", temp,
+            GetPrivateProfileString(Section, Key, "", temp,
                                             255, this.path);
             return temp.ToString();
 
