@@ -90,7 +90,7 @@ namespace MisaLin
             }
             return result;
         }
-        public SteelArchive cds_archive { get { return cds_steel_archive_; } }
+        public SteelArchive cds_steel_archive { get { return cds_steel_archive_; } }
         public void SetCdsWinDataPath(String cds_win_path)
         {
             cds_win_path_ = cds_win_path;

@@ -285,7 +285,7 @@ namespace MisaLin
                         // Cancel or an empty selection records no mapping, so the section stays
                         // unmatched.
                         if (name2 != "")
-                            reader_.cds_archive.AddMissingMacth(name, name2);
+                            reader_.cds_steel_archive.AddMissingMacth(name, name2);
                     }
                 }));
             }));
@@ -555,10 +555,10 @@ namespace MisaLin
             }
 
             Ini.IniFile Iniz = new Ini.IniFile(strLibVer);
-            String strDirCds = Iniz.IniReadValue("STSLIB", "ULTIMA_VERSIONE_POST_2007");
+            String strLastVersion = Iniz.IniReadValue("STSLIB", "ULTIMA_VERSIONE_POST_2007");
             // The version value must contain a '.'. Only the part before the first one is kept, so
             // "15.2" gives NVer "15" and the key "CDS_DIRINST_15".
-            String NVer = strDirCds.Remove(strDirCds.IndexOf('.'));
+            String NVer = strLastVersion.Remove(strLastVersion.IndexOf('.'));
 
             Ini.IniFile EquiusIniz = new Ini.IniFile(strFileIni);
             // This path is passed to the reader at the start of every import.
